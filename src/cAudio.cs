@@ -91,7 +91,7 @@ namespace MCI
             FileInfo f = new FileInfo(filename_p);
             // Clears the read-only attribute so that the Delete and the overwriting Copy below can
             // replace an old temp copy.
-            if (f.IsReadOnly) f.Attributes = FileAttributes.Normal;
+            if (f.Exists && f.IsReadOnly) f.Attributes = FileAttributes.Normal;
 
             try
             {
@@ -119,7 +119,7 @@ namespace MCI
 
                 // FileMode.Create truncates the file, so it holds only the path of the file
                 // currently being scanned. It is written before the native call starts.
-                FileStream fs = new FileStream(@"log\\" + cApp.Application.LogFileDatePrefix + "_lastscanfile.txt"
+                FileStream fs = new FileStream(@"log\" + cApp.Application.LogFileDatePrefix + "_lastscanfile.txt"
                                    , FileMode.Create);
                 StreamWriter w = new StreamWriter(fs);
                 w.WriteLine(infoHint);//
@@ -136,7 +136,7 @@ namespace MCI
                 // If the native call throws, quality is set to 0 and the index arrays stay null.
                 // Callers should not save such an instance.
                 _data.quality = 0;
-                cApp.wrirelog(@"log\\" + cApp.Application.LogFileDatePrefix + "_errlog.txt"
+                cApp.wrirelog(@"log\" + cApp.Application.LogFileDatePrefix + "_errlog.txt"
                     , infoHint + "\t" + ex.Message);
                 return;
             }
@@ -144,7 +144,7 @@ namespace MCI
             if (stat != 0)
             {
                 infoHint = file.FullName + " " + Convert.ToString(stat);
-                cApp.wrirelog(@"log\\" + cApp.Application.LogFileDatePrefix + "_errlog.txt",
+                cApp.wrirelog(@"log\" + cApp.Application.LogFileDatePrefix + "_errlog.txt",
                     infoHint);//
                 return;
             }
@@ -1199,9 +1199,6 @@ namespace MCI
                         cmd.ExecuteNonQuery();
 
                     using (DbCommand cmd = cApp.Application.db.CreateCommand("DELETE FROM t_sifa WHERE id in (" + multyId + ")"))
-                        cmd.ExecuteNonQuery();
-
-                    using (DbCommand cmd = cApp.Application.db.CreateCommand("DELETE FROM t_duplGroupMembers WHERE mpsid in (" + multyId + ")"))
                         cmd.ExecuteNonQuery();
 
                     using (DbCommand cmd = cApp.Application.db.CreateCommand("DELETE FROM t_mps WHERE id in (" + multyId + ")"))

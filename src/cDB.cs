@@ -395,11 +395,20 @@ namespace MCI
 
         public cAudio GetData4File(string fileName)
         {
-            return null;
+            using (SQLiteCommand cmd = CreateCommand("SELECT id FROM t_mps WHERE filename_path = @filename_path"))
+            {
+                cmd.Parameters.AddWithValue("@filename_path", fileName);
+                object id = cmd.ExecuteScalar();
+                if (id == null) return null;
+                cAudio data = new cAudio();
+                data.Load(Convert.ToInt32(id));
+                return data;
+            }
         }
 
         public void SaveAudio(cAudio data)
         {
+            data.Save();
         }
     }
 

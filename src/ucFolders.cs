@@ -172,7 +172,7 @@ namespace MCI
                 }
                 else
                 {
-                    dirInfo = new DirectoryInfo(parentNode.FullPath + @"\");
+                    dirInfo = new DirectoryInfo(DirPath(parentNode.FullPath));
                 }
 
                 parentNode.Nodes[0].Remove();
@@ -278,13 +278,7 @@ namespace MCI
             lvFiles.SmallImageList = ilImagesSmall;
             lvFiles.LargeImageList = ilImagesLarge;
 
-            string sDir = e.Node.FullPath;
-
-            // Drive roots already end in a backslash. Other nodes get one here.
-            if (sDir.Substring(sDir.Length - 1, 1) != "\\")
-            {
-                sDir += "\\";
-            }
+            string sDir = DirPath(e.Node.FullPath);
 
             DirectoryInfo di = new DirectoryInfo(sDir);
 
@@ -317,13 +311,7 @@ namespace MCI
 
                     // Is file supported?
                     string sExt = fi.Extension.ToLower();
-                    // A file stays enabled only if its lower-cased extension matches a format
-                    // turned on in the application. .mp4, .m4a and .aac all depend on bAAC.
-                    if ((sExt != ".mp3" || !cApp.Application.bMP3) &&
-                        (sExt != ".ogg" || !cApp.Application.bOGG) &&
-                        (sExt != ".mp4" || !cApp.Application.bAAC) &&
-                        (sExt != ".m4a" || !cApp.Application.bAAC) &&
-                        (sExt != ".aac" || !cApp.Application.bAAC))
+                    if (!IsEnabledFormat(sExt))
                     {
                         lvi.ForeColor = System.Drawing.Color.Gray;
                     }
@@ -340,6 +328,32 @@ namespace MCI
             }
             catch (Exception)
             { }
+        }
+
+        /// <summary>
+        /// Turns a node's FullPath into its directory path, ending in a separator: "C:\Users\" on
+        /// Windows, "/tmp/music/" where the only root is "/" (FullPath "/\tmp\music").
+        /// </summary>
+        public static string DirPath(string fullPath)
+        {
+            char sep = Path.DirectorySeparatorChar;
+            return (fullPath + @"\").Replace(sep + @"\", @"\").Replace('\\', sep);
+        }
+
+        public static bool IsEnabledFormat(string sExt)
+        {
+            sExt = sExt.ToLower();
+            // A file stays enabled only if its lower-cased extension matches a format
+            // turned on in the application. .mp4, .m4a and .aac all depend on bAAC.
+            if ((sExt != ".mp3" || !cApp.Application.bMP3) &&
+                (sExt != ".ogg" || !cApp.Application.bOGG) &&
+                (sExt != ".mp4" || !cApp.Application.bAAC) &&
+                (sExt != ".m4a" || !cApp.Application.bAAC) &&
+                (sExt != ".aac" || !cApp.Application.bAAC))
+            {
+                return false;
+            }
+            return true;
         }
 
         private void SelectionChanged()
