@@ -85,10 +85,10 @@ namespace MCI.Tests
         }
 
         /// <summary>
-        /// Runs action, clicking the given button of each message box it shows; returns the boxes'
-        /// captions.
+        /// Runs action, clicking the given button of each window it opens (a message box or
+        /// dialog) after prepare, if any, has set that window up; returns the windows' captions.
         /// </summary>
-        public static string Answer(string button, Action action)
+        public static string Answer(string button, Action action, Action<Form> prepare = null)
         {
             string captions = "";
             Timer timer = new Timer { Interval = 100 };
@@ -96,14 +96,13 @@ namespace MCI.Tests
             {
                 foreach (Form form in Application.OpenForms)
                 {
-                    foreach (Control c in form.Controls)
+                    Button b = Find<Button>(form, c => c.Text.Replace("&", "") == button);
+                    if (b != null && form.Visible && form.Modal)
                     {
-                        if (c is Button && c.Text.Replace("&", "") == button && form.Visible)
-                        {
-                            captions += form.Text + ";";
-                            ((Button)c).PerformClick();
-                            return;
-                        }
+                        captions += form.Text + ";";
+                        if (prepare != null) prepare(form);
+                        b.PerformClick();
+                        return;
                     }
                 }
             };
@@ -111,6 +110,22 @@ namespace MCI.Tests
             try { action(); }
             finally { timer.Stop(); }
             return captions;
+        }
+
+        public static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T && match((T)c)) return (T)c;
+                T found = Find(c, match);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return Find<T>(parent, c => c.Name == name);
         }
     }
 }
