@@ -11,7 +11,6 @@ namespace MCI
     /// </summary>
     public class frmMain : Form
     {
-        private System.ComponentModel.IContainer components = null;
         private MenuStrip msMain;
         private ToolStripMenuItem miFile;
         private ToolStripMenuItem miOpenDB;
@@ -49,8 +48,8 @@ namespace MCI
             miMP3.Checked = cApp.Application.bMP3;
             miOGG.Checked = cApp.Application.bOGG;
             miAAC.Checked = cApp.Application.bAAC;
-            cApp.Application.ScanFolderCanged += (s, e) => ShowStatus("Scanning " + e.Folder);
-            cApp.Application.FileProcessing += (s, e) => ShowStatus("Processing " + e.FileName);
+            cApp.Application.ScanFolderCanged += app_ScanFolderCanged;
+            cApp.Application.FileProcessing += app_FileProcessing;
             cApp.Application.FileProcessed += app_FileProcessed;
             cApp.Application.OperationFinished += app_OperationFinished;
             ucFolders1_OnSelectionChanged(null, EventArgs.Empty);
@@ -279,13 +278,13 @@ namespace MCI
             this.PerformLayout();
         }
 
-        protected override void Dispose(bool disposing)
+        protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
+            cApp.Application.ScanFolderCanged -= app_ScanFolderCanged;
+            cApp.Application.FileProcessing -= app_FileProcessing;
+            cApp.Application.FileProcessed -= app_FileProcessed;
+            cApp.Application.OperationFinished -= app_OperationFinished;
+            base.OnFormClosed(e);
         }
 
         /// <summary>
@@ -321,6 +320,16 @@ namespace MCI
             });
             t.IsBackground = true;
             t.Start();
+        }
+
+        private void app_ScanFolderCanged(object sender, ScanFolderCangedEventArgs e)
+        {
+            ShowStatus("Scanning " + e.Folder);
+        }
+
+        private void app_FileProcessing(object sender, FileProcessingEventArgs e)
+        {
+            ShowStatus("Processing " + e.FileName);
         }
 
         private void app_FileProcessed(object sender, FileProcessedEventArgs e)

@@ -67,6 +67,11 @@ namespace MCI.Tests
             Assert.Equal(3, folders.Folders.Count);
             Assert.DoesNotContain(root + "/b/", folders.Folders.Select(ucFolders.DirPath));
 
+            // The drives are the same, so refreshing them keeps the loaded tree and its ticks.
+            folders.UpdateFolders();
+            Assert.NotNull(node.TreeView);
+            Assert.Equal(3, folders.Folders.Count);
+
             folders.UnCheckFolders();
             Assert.Empty(folders.Folders);
             Assert.False(node.Checked);
