@@ -11,6 +11,7 @@
  *   bps (16), the codec name and icodec by extension (.mp3 MP3 3, .wma WMA 4, .ogg Vorbis 5,
  *   .mp4/.m4a/.aac AAC 6) and quality from the bitrate: 3 (High) from 192 kbps up, 2 (Middle)
  *   from 128 kbps, else 1 (Low). crc_id is the CRC-32 of the audio bytes in 8 hex digits.
+ *   TagLib reads .aac only inside an MP4 container (.m4a, .mp4): a raw ADTS .aac file gives 1.
  *   The audio bytes are the file less the tags a format keeps at its ends: for MP3 an ID3v2 tag
  *   at the start and an ID3v1 tag at the end, so a re-tagged copy keeps crc_id and indexes.
  *   The indexes are Int32 (si, pos) pairs: the audio bytes are cut into windows, pos is the
