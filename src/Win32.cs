@@ -14,7 +14,8 @@ namespace MCI
     }
 
     /// <summary>
-    /// The Windows shell's file information call, used for the file list's icons.
+    /// The Windows shell's file information call, used for the file list's icons, and the call
+    /// that frees the icons it gives.
     /// </summary>
     public class Win32
     {
@@ -24,5 +25,8 @@ namespace MCI
 
         [DllImport("shell32.dll", CharSet = CharSet.Auto)]
         public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbSizeFileInfo, uint uFlags);
+
+        [DllImport("user32.dll")]
+        public static extern bool DestroyIcon(IntPtr hIcon);
     }
 }

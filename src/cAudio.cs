@@ -1177,16 +1177,17 @@ namespace MCI
             
             using (DbTransaction transaction = cApp.Application.db.BeginTransaction())
             {
+                List<string> files = new List<string>();
                 try
                 {
                     string fileName1 = "SELECT filename_path FROM t_mps WHERE id in (" + multyId + ")";
                     using (DbCommand cmd = cApp.Application.db.CreateCommand(fileName1))
                     {
-                        // Files are removed from disk while their paths are read, before any rows
-                        // are deleted. A later rollback does not bring the files back.
+                        // The paths are read before any rows are deleted; the files are removed
+                        // from disk only once the rows are gone, so a rollback leaves them all.
                         using (DbDataReader r = cmd.ExecuteReader())
                         {
-                            while (r.Read()) if (File.Exists(r.GetString(0))) File.Delete(r.GetString(0));
+                            while (r.Read()) files.Add(r.GetString(0));
                         }
                         cmd.Dispose();
                     }
@@ -1217,6 +1218,7 @@ namespace MCI
                 foreach (string id in delIds)
                     DeleteFromDuplicates(Convert.ToInt32(id));
 
+                foreach (string fileName in files) if (File.Exists(fileName)) File.Delete(fileName);
             }
             return true;
         }

@@ -127,7 +127,8 @@ namespace MCI
             catch (Exception e)
             {
                 // Errors are only shown, not rethrown; callers must check isConnected()
-                // afterwards.
+                // afterwards, which a connection that failed to open does not pass.
+                Close();
                 MessageBox.Show(e.Message + "\n" + e.StackTrace, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -198,6 +199,8 @@ namespace MCI
                 // The DataView filter below uses DataTable expression syntax, not SQLite, which is
                 // why values are quoted and single quotes are doubled.
                 adapter.Fill(dt);
+                adapter.Dispose();
+                cmd.Dispose();
 
                 // The screen's "filename" filter is mapped onto the full path column, so a search
                 // also matches folder names.
@@ -314,6 +317,8 @@ namespace MCI
                 SQLiteDataAdapter adapter = new SQLiteDataAdapter(cmd);
 
                 adapter.Fill(dt);
+                adapter.Dispose();
+                cmd.Dispose();
 
                 if (filterType == "filename") { filterType = "filename_path"; }
                 else if (filterType == "groupid") { filterType = "gid"; }

@@ -175,10 +175,12 @@ namespace MCI
                     dirInfo = new DirectoryInfo(DirPath(parentNode.FullPath));
                 }
 
+                // Read before the placeholder goes, so a folder that cannot be read keeps it.
+                DirectoryInfo[] subDirs = dirInfo.GetDirectories();
                 parentNode.Nodes[0].Remove();
 
                 // Get all sub directories based on the path from above.
-                foreach (DirectoryInfo subDir in dirInfo.GetDirectories())
+                foreach (DirectoryInfo subDir in subDirs)
                 {   // Add each one to the tree view with a placeholder child for lazy loading
                     TreeNode node = new TreeNode();
 
@@ -233,12 +235,12 @@ namespace MCI
             {
                 node.Checked = nodeChecked;
                 // Placeholder children are ticked too, but they are not folders and are kept out
-                // of the list.
+                // of the list. A child the user ticked before is listed already.
                 if (node.Text != "")
                 {
                     if (node.Checked)
                     {
-                        m_Folders.Add(node.FullPath);
+                        if (!m_Folders.Contains(node.FullPath)) m_Folders.Add(node.FullPath);
                     }
                     else
                     {
@@ -299,6 +301,9 @@ namespace MCI
                         // same icon in each. Small and large are added together for that reason.
                         ilImagesSmall.Images.Add(Icon.FromHandle(shInfoS.hIcon));
                         ilImagesLarge.Images.Add(Icon.FromHandle(shInfoL.hIcon));
+                        // The lists keep copies, so the shell's handles are freed here.
+                        Win32.DestroyIcon(shInfoS.hIcon);
+                        Win32.DestroyIcon(shInfoL.hIcon);
                     }
                     else
                     {

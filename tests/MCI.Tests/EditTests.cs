@@ -90,6 +90,13 @@ namespace MCI.Tests
             TestApp.Answer("No", () => Assert.False(new cAudio().DeleteFiles(two)));
             Assert.Equal(3, TestApp.Scalar("SELECT count(*) FROM t_duplGroupMembers"));
 
+            // A delete statement that fails rolls the rows back, and their files stay too.
+            TestApp.Scalar("CREATE TRIGGER keep BEFORE DELETE ON t_mps BEGIN SELECT RAISE(ABORT, 'kept'); END");
+            TestApp.Answer("Yes", () => Assert.Throws<System.Exception>(() => new cAudio().DeleteFiles(two)));
+            Assert.True(File.Exists(Path.Combine(music, "a.mp3")));
+            Assert.Equal(3, TestApp.Scalar("SELECT count(*) FROM t_mps"));
+            TestApp.Scalar("DROP TRIGGER keep");
+
             TestApp.Answer("Yes", () => Assert.True(new cAudio().DeleteFiles(two)));
             Assert.False(File.Exists(Path.Combine(music, "a.mp3")));
             Assert.False(File.Exists(Path.Combine(music, "c.mp3")));

@@ -75,6 +75,29 @@ namespace MCI.Tests
             folders.UnCheckFolders();
             Assert.Empty(folders.Folders);
             Assert.False(node.Checked);
+
+            // A child ticked before its parent is listed once, so unticking the parent drops it.
+            Tick(node.Nodes.Cast<TreeNode>().Single(n => n.Text == "b"), true);
+            Tick(node, true);
+            Tick(node, false);
+            Assert.Empty(folders.Folders);
+        }
+
+        [Fact]
+        public void AFolderThatCannotBeReadCanBeExpandedAgainLater()
+        {
+            string root = TestApp.Folder("tree");
+            string gone = Directory.CreateDirectory(Path.Combine(root, "gone")).FullName;
+            TreeNode node = Open(root);
+            node.Expand();
+            TreeNode child = node.Nodes.Cast<TreeNode>().Single(n => n.Text == "gone");
+            Directory.Delete(gone);
+
+            Assert.Equal(";", TestApp.Answer("OK", child.Expand));
+            child.Collapse();
+            Directory.CreateDirectory(Path.Combine(gone, "sub"));
+            child.Expand();
+            Assert.Equal(new[] { "sub" }, child.Nodes.Cast<TreeNode>().Select(n => n.Text));
         }
 
         [Fact]

@@ -27,6 +27,8 @@ namespace MCI.Tests
             app.FileProcessing += (s, e) => events.Add(Path.GetFileName(e.FileName));
             app.FileProcessed += (s, e) => events.Add(e.data.MetaData.quality + " " + e.data.MetaData.filename);
             app.OperationFinished += (s, e) => events.Add("finished " + e.What);
+            // The first scan on a machine finds no temp copy of an earlier file to replace.
+            File.Delete(Path.Combine(Path.GetTempPath(), "mci_tmp.mp3"));
 
             app.Scan(new[] { music });
 
