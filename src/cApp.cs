@@ -51,7 +51,7 @@ namespace MCI
             set { Settings.Default.bAAC = value; Settings.Default.Save(); }
         }
 
-        public static void wrirelog(string file, string text)
+        public static void writelog(string file, string text)
         {
             File.AppendAllText(file, text + Environment.NewLine);
         }

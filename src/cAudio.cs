@@ -45,12 +45,12 @@ namespace MCI
       private int[] _fiLC;
       private int _fiSizeC;
 
+      private double gvTV = 0.3;
       /// <summary>
       /// Share of the current track's distinct indexes a candidate must match. It is multiplied in
       /// CheckDupl.
       /// </summary>
-      private double gvTV = 0.3;
-      private double gKTrash = 0.6;
+      private double gKThresh = 0.6;
 
       /// <summary>
       /// CheckFIs requires more than this many matching indexes before it reports a duplicate.
@@ -136,7 +136,7 @@ namespace MCI
                 // If the native call throws, quality is set to 0 and the index arrays stay null.
                 // Callers should not save such an instance.
                 _data.quality = 0;
-                cApp.wrirelog(@"log\" + cApp.Application.LogFileDatePrefix + "_errlog.txt"
+                cApp.writelog(@"log\" + cApp.Application.LogFileDatePrefix + "_errlog.txt"
                     , infoHint + "\t" + ex.Message);
                 return;
             }
@@ -144,7 +144,7 @@ namespace MCI
             if (stat != 0)
             {
                 infoHint = file.FullName + " " + Convert.ToString(stat);
-                cApp.wrirelog(@"log\" + cApp.Application.LogFileDatePrefix + "_errlog.txt",
+                cApp.writelog(@"log\" + cApp.Application.LogFileDatePrefix + "_errlog.txt",
                     infoHint);//
                 return;
             }
@@ -740,7 +740,7 @@ namespace MCI
 
             int si;
             int cntSI;
-            int duplCount;
+            int duplId;
             int group_do_not_deleted;
             int cnt = 0;
 
@@ -774,9 +774,9 @@ namespace MCI
             // empty here.
             subs = subs.Substring(0, subs.Length - 1);
             // The candidate threshold is a share of the distinct indexes of the current track.
-            // With 200 distinct si values and gKTrash = 0.6, a candidate must share at least 120
+            // With 200 distinct si values and gKThresh = 0.6, a candidate must share at least 120
             // of them. Convert.ToInt32 rounds half to even, so 0.6 * 5 = 3.0 gives 3.
-            int dThreshold = Convert.ToInt32(gKTrash * Convert.ToDouble(lCntSI.Count));
+            int dThreshold = Convert.ToInt32(gKThresh * Convert.ToDouble(lCntSI.Count));
 
             // Only other tracks that share at least one si with the current track come back. Each
             // comes with the number of its rows whose si is in the list. Rows are ordered by id,
@@ -789,16 +789,16 @@ namespace MCI
                     int flgGroupIsAdded = 0;
                     while (row.Read())
                     {
-                        duplCount = row.GetInt32(0);			//	read track ID
+                        duplId = row.GetInt32(0);			//	read track ID
                         cntSI = row.GetInt32(1);			//	read count of similar index
                         if (cntSI >= dThreshold)							//  threshold
                         {
-                            if (CheckFIs(curID, duplCount, lCntSI) == 1)        //	check Full Indexes
+                            if (CheckFIs(curID, duplId, lCntSI) == 1)        //	check Full Indexes
                             {
                                 // m_exists returns 0 when the candidate belongs to no group. Any
                                 // other value is that group's id, and it is kept in
                                 // group_do_not_deleted for the join below.
-                                if ((group_do_not_deleted = m_exists(duplCount)) != 0) //	if track already added to other group
+                                if ((group_do_not_deleted = m_exists(duplId)) != 0) //	if track already added to other group
                                 {
                                     // Tracks already placed in GID during this call are moved over
                                     // to the existing group, so the current track and its matches
@@ -831,11 +831,11 @@ namespace MCI
                                     using (SQLiteCommand cmd2 = cApp.Application.db.CreateCommand("insert into t_duplGroupMembers values("
                                                                         + System.Convert.ToString(group_do_not_deleted)
                                                                         + ","
-                                                                        + System.Convert.ToString(duplCount)
+                                                                        + System.Convert.ToString(duplId)
                                                                         + ");"))
                                     { cmd2.ExecuteNonQuery(); }//	add track in new group
 
-                                    using (SQLiteCommand cmd2 = cApp.Application.db.CreateCommand("update t_mps set is_checked=1 where id=" + System.Convert.ToString(duplCount) + ";"))
+                                    using (SQLiteCommand cmd2 = cApp.Application.db.CreateCommand("update t_mps set is_checked=1 where id=" + System.Convert.ToString(duplId) + ";"))
                                     { cmd2.ExecuteNonQuery(); }
                                 }				//	mark as checked
                             }//	if indexes are similar
@@ -880,7 +880,7 @@ namespace MCI
         /// <returns></returns>
         public int CheckFIs(int id, int idC, SortedList lCntSI)
         {
-            int cothetedFIs = 0;
+            int coincidentFIs = 0;
             //выборка FI массивов  дубликата-кандидата
             _fiSizeC = GetFullIndexArrays(idC, 1);
 
@@ -903,11 +903,11 @@ namespace MCI
                             // tracks. That same count also sizes the position arrays in CheckFI.
                             if (sis_cnt == cnt && CheckFI(id, idC, si, sis_cnt) == 1)
                             {
-                                cothetedFIs++;
+                                coincidentFIs++;
                                 // Needs strictly more than gMinNumFIOk matching indexes, so with
                                 // 10 at least 11 are required. The loop stops early once that
                                 // count is reached.
-                                if (cothetedFIs > gMinNumFIOk)         //min. number of coincident indexes
+                                if (coincidentFIs > gMinNumFIOk)         //min. number of coincident indexes
                                     break;
                             }
                         }
@@ -915,7 +915,7 @@ namespace MCI
                 }
             }
 
-            if (cothetedFIs > gMinNumFIOk)
+            if (coincidentFIs > gMinNumFIOk)
                 return 1;
             return 0;
         }
