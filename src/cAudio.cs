@@ -342,9 +342,8 @@ namespace MCI
                     // потом переименовываем его на файловой системе
                     DbCommand cmd;
                     DbParameter p;
-                    using (SQLiteCommand select_cmd = cApp.Application.db.CreateCommand("SELECT filename_path FROM t_mps WHERE id = @id"))
+                    using (cmd = cApp.Application.db.CreateCommand("SELECT filename_path FROM t_mps WHERE id = @id"))
                     {
-                        cmd = select_cmd;
                         p = cmd.CreateParameter();
                         p.ParameterName = "@id";
                         p.Value = _Id;
@@ -582,9 +581,8 @@ namespace MCI
             //сохраняем индексы si5a
             if (exists)
             {
-                using (SQLiteCommand delete_cmd = cApp.Application.db.CreateCommand("DELETE FROM t_si5a WHERE id = @id"))
+                using (cmd = cApp.Application.db.CreateCommand("DELETE FROM t_si5a WHERE id = @id"))
                 {
-                    cmd = delete_cmd;
                     DbParameter p = cmd.CreateParameter();
                     p.ParameterName = "@id";
                     p.Value = _Id;
@@ -598,10 +596,8 @@ namespace MCI
 
 
             // create parameters and prepare the statement
-            using (SQLiteCommand paramCmd = cApp.Application.db.CreateCommand("insert into t_si5a(id, si, pos) values(?, ?, ?)"))
+            using (cmd = cApp.Application.db.CreateCommand("insert into t_si5a(id, si, pos) values(?, ?, ?)"))
             {
-                cmd = paramCmd;
-
                 DbParameter pId = cmd.CreateParameter();
                 pId.Value = _Id; 
                 cmd.Parameters.Add(pId);
@@ -626,9 +622,8 @@ namespace MCI
             //сохраняем индексы sifa
             if (exists)
             {
-                using (SQLiteCommand delete_cmd = cApp.Application.db.CreateCommand("DELETE FROM t_sifa WHERE id = @id"))
+                using (cmd = cApp.Application.db.CreateCommand("DELETE FROM t_sifa WHERE id = @id"))
                 {
-                    cmd = delete_cmd;
                     DbParameter p = cmd.CreateParameter();
                     p.ParameterName = "@id";
                     p.Value = _Id;
@@ -640,10 +635,8 @@ namespace MCI
             // Execute the query over and over again
             //
             // create parameters and prepare the statement
-            using (SQLiteCommand paramCmd = cApp.Application.db.CreateCommand("insert into t_sifa(id, si, pos) values(?, ?, ?)"))
+            using (cmd = cApp.Application.db.CreateCommand("insert into t_sifa(id, si, pos) values(?, ?, ?)"))
             {
-                cmd = paramCmd;
-
                 DbParameter pId = cmd.CreateParameter();
                 pId.Value = _Id;
                 cmd.Parameters.Add(pId);
@@ -776,7 +769,7 @@ namespace MCI
             // The candidate threshold is a share of the distinct indexes of the current track.
             // With 200 distinct si values and gKThresh = 0.6, a candidate must share at least 120
             // of them. Convert.ToInt32 rounds half to even, so 0.6 * 5 = 3.0 gives 3.
-            int dThreshold = Convert.ToInt32(gKThresh * Convert.ToDouble(lCntSI.Count));
+            int dThreshold = Convert.ToInt32(gKThresh * lCntSI.Count);
 
             // Only other tracks that share at least one si with the current track come back. Each
             // comes with the number of its rows whose si is in the list. Rows are ordered by id,
@@ -1180,8 +1173,7 @@ namespace MCI
                 List<string> files = new List<string>();
                 try
                 {
-                    string fileName1 = "SELECT filename_path FROM t_mps WHERE id in (" + multyId + ")";
-                    using (DbCommand cmd = cApp.Application.db.CreateCommand(fileName1))
+                    using (DbCommand cmd = cApp.Application.db.CreateCommand("SELECT filename_path FROM t_mps WHERE id in (" + multyId + ")"))
                     {
                         // The paths are read before any rows are deleted; the files are removed
                         // from disk only once the rows are gone, so a rollback leaves them all.
